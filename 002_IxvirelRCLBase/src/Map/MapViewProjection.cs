@@ -1,0 +1,214 @@
+using System;
+
+using Ixvirel.NET.OnlineDB;
+
+namespace Ixvirel.RCL.Base.Map
+{
+    /// <summary>
+    /// Presents coordinate conversion between screen pixel position and WGS84.
+    /// </summary>
+    public class MapViewProjection
+    {
+        /// <summary>
+        /// Gets/Sets area of the map view.
+        /// </summary>
+        public MapViewArea Area { get; set; }
+
+        public MapViewProjection(MapViewArea area)
+        {
+            Area = area;
+        }
+
+        /// <summary>
+        /// Transformed screen (x/y) coordinates to WGS84 coordinates.
+        /// </summary>
+        /// <param name="x"></param>
+        /// <param name="y"></param>
+        /// <returns></returns>
+        public OnlineLatLon ToCoord(double x, double y)
+        {
+            // Compute delta between coordinates.
+            double dx = Area.upperRightCoord.lat - Area.upperLeftCoord.lat;
+            // The view is treated as a parallelogram spanned from the upper left corner: the first
+            // two values are the latitude change along the top and left edges, the last two the
+            // longitude change.
+            double dy = Area.lowerLeftCoord.lat - Area.upperLeftCoord.lat;
+            double dlat = Area.upperRightCoord.lng - Area.upperLeftCoord.lng;
+            double dlon = Area.lowerLeftCoord.lng - Area.upperLeftCoord.lng;
+
+            // Linear interpolation
+            double lX = (x - Area.upperLeftPoint.x) / Area.upperRightPoint.x;
+            // Fractions assume the upper left point is at 0,0, so the upper right x is the width
+            // and the lower left y is the height; e.g. x 200 on a 400 px wide view gives lX 0.5.
+            double lY = (y - Area.upperLeftPoint.y) / Area.lowerLeftPoint.y;
+
+            // Compute new coordinates.
+            double lat = Area.upperLeftCoord.lat + lX * dx + lY * dy;
+            // The names dlat and dlon hold longitude deltas; only their use in these formulas is
+            // meaningful.
+            double lon = Area.upperLeftCoord.lng + lX * dlat + lY * dlon;
+
+            return new OnlineLatLon(lat, lon);
+        }
+
+        /// <summary>
+        /// Converts a distance in meters to one in pixels regarding current zoom level.
+        /// </summary>
+        /// <param name="distInMeters"></param>
+        /// <returns>Returns the value in pixels.</returns>
+        public double DistMetersToDistPixels(double distInMeters)
+        {
+            var centre = new OnlineLatLon(Area.center.lat, Area.center.lng);
+
+            // Finds a point distInMeters away from the centre, then measures the gap in screen
+            // pixels, so the result reflects the current zoom.
+            var second = OnlineTileSystem.PixelPosToLatLong(centre.Latitude, centre.Longitude, 0, distInMeters);
+
+            var p1 = ToPoint(centre);
+            var p2 = ToPoint(second);
+
+            var dist = p1.DistanceTo(p2);
+
+            return dist;
+        }
+
+        /// <summary>
+        /// Converts a distance in pixels to one in meters regarding current zoom level.
+        /// </summary>
+        /// <param name="distInPixel"></param>
+        /// <returns>Returns the value in meters.</returns>
+        public double DistPixelToDistInMeters(double distInPixel)
+        {
+            var centre = new OnlineLatLon(Area.center.lat, Area.center.lng);
+
+            // Measures along a vertical segment from the top left pixel, assuming scale is even
+            // across the view.
+            var p1 = new OnlinePoint(0, 0);
+            var p2 = new OnlinePoint(0, distInPixel);
+
+            // Convert to WGS84.
+            var wgs1 = ToCoord(p1.X, p1.Y, 0);
+            var wgs2 = ToCoord(p2.X, p2.Y, 0);
+
+            var dist = wgs1.DistanceInMeters(wgs2);
+
+            return dist;
+        }
+
+        /// <summary>
+        /// Transformed screen (x/y) coordinates to WGS84 coordinates within given level.
+        /// </summary>
+        /// <param name="x"></param>
+        /// <param name="y"></param>
+        /// <param name="level"></param>
+        /// <returns></returns>
+        public OnlinePos ToCoord(double x, double y, int level)
+        {
+            OnlineLatLon latLon = ToCoord(x, y);
+            return new OnlinePos(latLon.Latitude, latLon.Longitude, level);
+        }
+
+        /// <summary>
+        /// Transforms an OnlineLatLon into a screen point.
+        /// </summary>
+        /// <param name="latLon"></param>
+        /// <returns></returns>
+        public OnlinePoint ToPoint(OnlineLatLon latLon)
+        {
+            return ToPoint(latLon.Latitude, latLon.Longitude);
+        }
+
+        /// <summary>
+        /// Transforms an OnlinePos into a screen point.
+        /// </summary>
+        /// <param name="coord"></param>
+        /// <returns></returns>
+        public OnlinePoint ToPoint(OnlinePos coord)
+        {
+            return ToPoint(coord.Latitude, coord.Longitude);
+        }
+
+        /// <summary>
+        /// Transforms a WGS84 position into a screen point.
+        /// </summary>
+        /// <param name="lat"></param>
+        /// <param name="lon"></param>
+        /// <returns></returns>
+        public OnlinePoint ToPoint(double lat, double lon)
+        {
+            // Compute delta between coordinates.
+            double dx = Area.upperRightCoord.lat - Area.upperLeftCoord.lat;
+            double dy = Area.lowerLeftCoord.lat - Area.upperLeftCoord.lat;
+            double dlat = Area.upperRightCoord.lng - Area.upperLeftCoord.lng;
+            double dlon = Area.lowerLeftCoord.lng - Area.upperLeftCoord.lng;
+
+            double lx = 0, ly = 0;
+
+            // Inverts ToCoord. When one of the four edge deltas is zero the 2x2 system falls apart
+            // into two simple divisions, so the zero cases are handled first to avoid dividing by
+            // zero. If two deltas are zero, e.g. dx and dy, this still divides by zero.
+            if (dx == 0)
+            {
+                // Calc ly, values 0..1
+                ly = (lat - Area.upperLeftCoord.lat) / dy;
+
+                // Now calc lx, values 0..1
+                lx = (lon - Area.upperLeftCoord.lng - ly * dlon) / dlat;
+            }
+            else if (dy == 0)
+            {
+                // Calc lx, values 0..1
+                lx = (lat - Area.upperLeftCoord.lat) / dx;
+
+                // Now calc ly, values 0..1
+                ly = (lon - Area.upperLeftCoord.lng - lx * dlat) / dlon;
+            }
+            else if (dlon == 0)
+            {
+                // Calc lx, values 0..1
+                lx = (lon - Area.upperLeftCoord.lng) / dlat;
+
+                // Now calc ly, values 0..1
+                ly = (lat - Area.upperLeftCoord.lat - lx * dx) / dy;
+            }
+            else if (dlat == 0)
+            {
+                // Calc ly, values 0..1
+                ly = (lon - Area.upperLeftCoord.lng) / dlon;
+
+                // Now calc lx, values 0..1
+                lx = (lat - Area.upperLeftCoord.lat - ly * dy) / dx;
+            }
+            else
+            {
+                // General case: solves the two linear equations of ToCoord for lx, then
+                // substitutes back for ly.
+                double newDy = (lon - Area.upperLeftCoord.lng) / dlon;
+                double newDx = dx - dlat / dlon * dy;
+
+                // Compute new coordinates.
+                lx = (lat - Area.upperLeftCoord.lat - newDy * dy) / newDx;
+                ly = (lon - Area.upperLeftCoord.lng) / dlon - lx * dlat / dlon;
+            }
+
+            // Scales the fractions back to pixels, the exact reverse of the interpolation in
+            // ToCoord.
+            double x = lx * Area.upperRightPoint.x + Area.upperLeftPoint.x;
+            double y = ly * Area.lowerLeftPoint.y + Area.upperLeftPoint.y;
+
+            return new OnlinePoint(x, y);
+        }
+
+        /// <summary>
+        /// Hash comes from the coordinates at pixels 0,0 and 100,100, so two projections with the
+        /// same pan, zoom and rotation give the same hash. Equals is not overridden to match.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            OnlineLatLon coord1 = ToCoord(0, 0);
+            OnlineLatLon coord2 = ToCoord(100, 100);
+            string s = coord1.Latitude + "#" + coord1.Longitude + "#" + coord2.Latitude + "#" + coord2.Longitude;
+            return s.GetHashCode();
+        }
+    }
+}

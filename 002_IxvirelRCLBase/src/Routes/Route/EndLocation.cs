@@ -1,0 +1,12 @@
+namespace Ixvirel.RCL.Base.Routes.Route
+{
+    /// <summary>
+    /// Deserialized end point of a route or step, with its floor level.
+    /// </summary>
+    public class EndLocation
+    {
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+        public int Level { get; set; }
+    }
+}

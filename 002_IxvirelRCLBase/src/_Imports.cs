@@ -1,0 +1,6 @@
+namespace Ixvirel.RCL.Base
+{
+    public partial class _Imports
+    {
+    }
+}
