@@ -155,7 +155,7 @@ namespace Ixvirel.Renlania.Map.Data
                 // failure in those steps leaves it true while config.IsLoaded stays false.
                 location.IsLoaded = true;
 
-                var locationInfo = await Location.LocationInfo.LoadAsync(httpClient, location.APIKey, globalRevision, CacheMethode.UseMemCache);
+                var locationInfo = await Location.LocationInfo.LoadAsync(httpClient, location.APIKey, globalRevision, CacheMethode.PreferCache);
                 // Keeps the default Coord when the service gives no centre.
                 if(!string.IsNullOrEmpty(locationInfo.centre)) location.Coord = new OnlinePos(locationInfo.centre);
                 location.Levels = locationInfo.levels;

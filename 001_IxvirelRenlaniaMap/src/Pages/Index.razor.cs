@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Ixvirel.Renlania.Map.Data;
-using Ixvirel.Renlania.Map.Data.LCIDResources;
 using Ixvirel.NET.OnlineDB;
 
 namespace Ixvirel.Renlania.Map.Pages

@@ -2,6 +2,7 @@ namespace Ixvirel.RCL.Base.Routes.Instructions
 {
     /// <summary>
     /// Instruction states sent by the service by name. Renaming a member breaks parsing.
+    /// Whether the current instructions are still valid or the route needs to be recalculated.
     /// </summary>
     public enum InstructionsState
     {
@@ -33,6 +34,7 @@ namespace Ixvirel.RCL.Base.Routes.Instructions
         MoreThanFiveFloorsLeft,
         TrafficWarning,
         NextRoutePart,
-        ElevatorEscalator
+        ElevatorEscalator,
+        okay, recalc
     }
 }

@@ -5,7 +5,7 @@ using Ixvirel.RCL.Base.Routes;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using static Ixvirel.RCL.Base.GeoObjs;
+using Ixvirel.RCL.Base.GeoObjs;
 
 namespace Ixvirel.Renlania.Map.Pages.Map.Data
 {

@@ -1,5 +1,5 @@
 using Ixvirel.NET.OnlineDB;
-using static Ixvirel.RCL.Base.GeoObjs;
+using Ixvirel.RCL.Base.GeoObjs;
 
 namespace Ixvirel.Renlania.Map.Pages.Map.Data
 {

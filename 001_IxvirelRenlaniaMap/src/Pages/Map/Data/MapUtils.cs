@@ -37,7 +37,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Data
             // Only German gets an explicit code; every other language leaves lcid empty.
             var lcid = "";
 
-            if (this.UserSettings.UserLanguage == AppLCID.German)
+            if (this.UserSettings.UserLanguage == AppLCID.de)
             {
                 lcid = "de";
             }

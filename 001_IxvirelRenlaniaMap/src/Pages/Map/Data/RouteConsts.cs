@@ -1,4 +1,5 @@
 using Ixvirel.RCL.Base.Routes;
+using Route = Ixvirel.RCL.Base.Routes.Route;
 
 namespace Ixvirel.Renlania.Map.Pages.Map.Data
 {

@@ -2,7 +2,7 @@ using Ixvirel.Renlania.Map.Data;
 using Ixvirel.NET.OnlineDB;
 using System;
 using System.Collections.Generic;
-using static Ixvirel.RCL.Base.GeoObjs;
+using Ixvirel.RCL.Base.GeoObjs;
 
 namespace Ixvirel.Renlania.Map.Pages.Map.Data
 {

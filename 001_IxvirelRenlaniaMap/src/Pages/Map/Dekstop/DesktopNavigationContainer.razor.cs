@@ -3,11 +3,11 @@ using Ixvirel.NET.OnlineDB;
 using Ixvirel.Renlania.Map.Data;
 using Ixvirel.Renlania.Map.Models;
 using Ixvirel.Renlania.Map.Pages.Map.Data;
-using Ixvirel.Renlania.Map.Pages.Map.Data.POITypes;
 using Ixvirel.RCL.Base;
 using Ixvirel.RCL.Base.GeoObjs;
 using Ixvirel.RCL.Base.Map;
 using Ixvirel.RCL.Base.Routes;
+using Route = Ixvirel.RCL.Base.Routes.Route;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using static Ixvirel.Renlania.Map.Pages.Map.Data.MapData;
@@ -82,7 +82,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
             var mapView = Data.MapView;
             // Zooming only happens while tracking is off, so a step click never overrides a map
             // that follows the user's position.
-            if (mapView.GetTrackingMode() == MapTrackingMode.Off)
+            if (mapView.GetTrackingMode() == MapTrackingMode.None)
             {
                 // The level is switched only when it differs, and before fitting, so the bounds
                 // are shown on the step's own level.

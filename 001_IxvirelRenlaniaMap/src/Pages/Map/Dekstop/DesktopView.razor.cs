@@ -1,6 +1,7 @@
 using Ixvirel.Renlania.Map.Data;
 using Ixvirel.Renlania.Map.Pages.Map.Data;
 using Ixvirel.RCL.Base;
+using GeoObjs = Ixvirel.RCL.Base.GeoObjs;
 using Ixvirel.RCL.Base.Map;
 using Ixvirel.RCL.Base.Map.Layers;
 using Ixvirel.RCL.Base.Routes;

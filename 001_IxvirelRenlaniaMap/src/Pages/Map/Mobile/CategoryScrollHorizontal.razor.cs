@@ -1,6 +1,5 @@
 using Ixvirel.Renlania.Map.Data;
 using Ixvirel.Renlania.Map.Pages.Map.Data;
-using Ixvirel.Renlania.Map.Pages.Map.Mobile.Data;
 using Ixvirel.RCL.Base.GeoObjs;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -3,6 +3,7 @@ using Ixvirel.Renlania.Map.Pages.Map.Data;
 using Ixvirel.RCL.Base;
 using Ixvirel.RCL.Base.GeoObjs;
 using Ixvirel.RCL.Base.Routes;
+using Route = Ixvirel.RCL.Base.Routes.Route;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -48,7 +49,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
             Ixvirel.RCL.Base.Map.MapView map = Data.MapView;
             // The view moves only while tracking is off, so that a click does not fight the map
             // following the user.
-            if (map.GetTrackingMode() == Ixvirel.RCL.Base.Map.MapTrackingMode.Off)
+            if (map.GetTrackingMode() == Ixvirel.RCL.Base.Map.MapTrackingMode.None)
             {
                 if (map.GetLevel() != rect.Level)
                 {

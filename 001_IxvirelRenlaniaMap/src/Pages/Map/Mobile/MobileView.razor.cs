@@ -6,7 +6,6 @@ using Ixvirel.NET.OnlineDB;
 using Ixvirel.RCL.Base;
 using Ixvirel.RCL.Base.GeoObjs;
 using Ixvirel.RCL.Base.Map;
-using Ixvirel.RCL.Base.Map.Events;
 using Ixvirel.RCL.Base.Map.Layers;
 using Ixvirel.RCL.Base.Routes;
 using Microsoft.AspNetCore.Components;

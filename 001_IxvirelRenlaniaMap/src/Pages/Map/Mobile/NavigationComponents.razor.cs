@@ -4,6 +4,7 @@ using Ixvirel.NET.OnlineDB;
 using Ixvirel.RCL.Base.GeoObjs;
 using Ixvirel.RCL.Base.Map;
 using Ixvirel.RCL.Base.Routes;
+using Route = Ixvirel.RCL.Base.Routes.Route;
 using Microsoft.AspNetCore.Components;
 using System.Net;
 using System.Threading.Tasks;
@@ -26,7 +27,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
         /// </summary>
         protected override void OnInitialized()
         {
-            if (Data.Route != null && Data.Route.State == LocRouteCalcResultState.SUCCESS && Data.Route.Route != null && Data.Route.Route.Data.Valid)
+            if (Data.Route != null && Data.Route.State == LocRouteCalcResultState.Success && Data.Route.Route != null && Data.Route.Route.Data.Valid)
             {
                 Route = Data.Route.Route;
             }
@@ -54,7 +55,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
 
             MapView mapView = Data.MapView;
             // While the map is tracking, the view is left alone so it keeps following the user.
-            if (mapView.GetTrackingMode() == MapTrackingMode.NONE) // don't change view on tracking mode
+            if (mapView.GetTrackingMode() == MapTrackingMode.None) // don't change view on tracking mode
             {
                 // The level is switched first so the bounds are shown on the level the step lies
                 // on.

@@ -72,7 +72,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
         {
             // Same conditions as the enabled START button; a click on the disabled button does
             // nothing.
-            if (Data.SelectedStart != null && Data.SelectedPOI != null && Data.Route != null && Data.Route.State != Ixvirel.RCL.Base.Routes.LocRouteCalcResultState.ERROR && Data.Route.Route.Data.Valid)
+            if (Data.SelectedStart != null && Data.SelectedPOI != null && Data.Route != null && Data.Route.State != Ixvirel.RCL.Base.Routes.LocRouteCalcResultState.Failed && Data.Route.Route.Data.Valid)
             {
                 Data.RouteNavigating = true;
                 Data.FireRouteNavigatingChanged();
