@@ -19,6 +19,7 @@ start_server() { # name, url to wait for, command...
 start_servers() {
     start_server services https://127.0.0.1:8443/api/geojson/revision/check dotnet run --no-build --project stubs/Services
     start_server app http://127.0.0.1:5080/ dotnet run --no-build --project 001_IxvirelRenlaniaMap/src --urls http://127.0.0.1:5080
+    start_server example http://127.0.0.1:5090/ dotnet run --no-build --project 002_IxvirelRCLBase/example --urls http://127.0.0.1:5090
 }
 
 stop_servers() {

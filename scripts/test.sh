@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds everything and runs every test: the unit tests, then the end-to-end tests in Debian's
-# Chromium against the stand-in services and the app's dev server.
+# Chromium against the stand-in services, the app's dev server and the library's example.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 if ! command -v chromium > /dev/null; then

@@ -40,7 +40,8 @@ export function mapState(page) {
         const c = m.map.getCenter();
         return {
             level: m.level, is3D: m.is3D, bearing: m.map.getBearing(), pitch: m.map.getPitch(), zoom: m.map.getZoom(),
-            center: { lat: c.lat, lng: c.lng }, myLocation: m.myLocation, trackingMode: m.trackingMode,
+            center: { lat: c.lat, lng: c.lng }, trackingMode: m.trackingMode,
+            myLocation: m.myLocation, myLocationStyle: m.myLocationStyle, myLocationColor: m.myLocationColor, myLocationData: await data("my-location"),
             pois: await data("loc-pois"), pin: await data("set-coord"), route: await data("route-lines"),
             heatmap: await data("heatmap-dots"), images: m.map.listImages(),
         };
