@@ -53,7 +53,7 @@ namespace Ixvirel.Renlania.Map.Data
             {
                 string url = $"https://tiles.example/api/geojson/location-info/{ apiKey }/{ revision }";
 
-                // The cache method is passed by the caller; LoadDataAsync uses the memory cache.
+                // The cache method is passed by the caller; LoadDataAsync prefers the cache.
                 var response = await DownloadClient.GetStringAsync(client, url, cacheMethode);
                 return JsonConvert.DeserializeObject<LocationInfo>(response);
             }
