@@ -2,12 +2,10 @@
 // here. It answers every host by path alone, on https://127.0.0.1:8443 with a self-signed
 // certificate that it makes at start, and computes each answer from the request and ./data.
 using System.Collections.Concurrent;
-using System.Globalization;
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Ixvirel.NET.OnlineDB;
-using Ixvirel.RCL.Base.Routes.Instructions;
 using Ixvirel.RCL.Base.Routes.Route;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -30,7 +28,6 @@ var app = builder.Build();
 app.UseCors();
 
 IResult Json(object value) => Results.Text(JsonConvert.SerializeObject(value), "application/json");
-string Inv(double value) => value.ToString(CultureInfo.InvariantCulture);
 
 // A GeoObj in one language: the shared props with that language's props laid over them.
 JObject InLanguage(JToken obj, string lcid)

@@ -12,29 +12,28 @@ namespace Ixvirel.NET.OnlineDB
         /// </summary>
         public double DistanceInMeters(OnlinePos pos)
         {
-            var line = ClosestLine(pos);
-            return line == null ? double.PositiveInfinity : DistanceInMeters(line, pos);
+            return Closest(pos).Distance;
         }
 
         public OnlineLine ClosestLine(OnlinePos pos)
+        {
+            return Closest(pos).Line;
+        }
+
+        private (OnlineLine Line, double Distance) Closest(OnlinePos pos)
         {
             OnlineLine closest = null;
             double closestDistance = double.PositiveInfinity;
             foreach (var line in this)
             {
-                double distance = DistanceInMeters(line, pos);
+                double distance = line.ProjectToLine(pos.Latitude, pos.Longitude, pos.Level).DistanceInMeters(pos);
                 if (distance < closestDistance)
                 {
                     closestDistance = distance;
                     closest = line;
                 }
             }
-            return closest;
-        }
-
-        private static double DistanceInMeters(OnlineLine line, OnlinePos pos)
-        {
-            return line.ProjectToLine(pos.Latitude, pos.Longitude, pos.Level).DistanceInMeters(pos);
+            return (closest, closestDistance);
         }
     }
 }
