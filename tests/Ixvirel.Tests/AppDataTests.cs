@@ -58,6 +58,11 @@ public class AppDataTests
         // An empty description is left out, and the first block has no leading break.
         var phoneOnly = Obj(Guid.NewGuid(), "DESC", "<p><br></p>", "PHONE", "123");
         Assert.Equal("<strong>POI.PHONE</strong><br>123<br>", POIHelper.GetAdditionalInfos(phoneOnly, AppLCID.de));
+
+        // The values are text, so an ampersand in a link or a label is encoded.
+        var plain = Obj(Guid.NewGuid(), "URL", "https://example.org/?a=1&b=2", "OPENINGHOURS", @"[{""column1"":""Mo & Tu"",""column2"":""8-18""}]");
+        Assert.Equal("<strong>POI.URL</strong><br><a href='https://example.org/?a=1&amp;b=2' target='_blank'>https://example.org/?a=1&amp;b=2</a><br>"
+            + "<br><strong>POI.OPENINGHOURS</strong><br><strong>Mo &amp; Tu</strong><br> 8-18<br>", POIHelper.GetAdditionalInfos(plain, AppLCID.en));
     }
 
     [Fact]

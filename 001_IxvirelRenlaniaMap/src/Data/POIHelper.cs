@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Text;
 
 namespace Ixvirel.Renlania.Map.Data
@@ -29,7 +30,7 @@ namespace Ixvirel.Renlania.Map.Data
 
         /// <summary>
         /// OPENINGHOURS is a JSON array of rows whose column1 is printed bold as the label and
-        /// column2 as the value. The lcid argument is not used here.
+        /// column2 as the value, both HTML-encoded. The lcid argument is not used here.
         /// </summary>
         private static string GetOpeningHours(GeoObj poi, AppLCID lcid)
         {
@@ -40,7 +41,7 @@ namespace Ixvirel.Renlania.Map.Data
             StringBuilder sb = new StringBuilder();
             foreach (var day in openingHours)
             {
-                sb.Append("<strong>" + day.column1 + "</strong><br> " + day.column2 + "<br>");
+                sb.Append("<strong>" + WebUtility.HtmlEncode(day.column1) + "</strong><br> " + WebUtility.HtmlEncode(day.column2) + "<br>");
             }
 
             return sb.ToString();
@@ -64,7 +65,8 @@ namespace Ixvirel.Renlania.Map.Data
             }
 
             // Each block after the first is separated by an extra break. The link target is always
-            // URL, while DISPLAY_URL only changes the visible text.
+            // URL, and only an http or https one is linked, while DISPLAY_URL only changes the
+            // visible text. Every value is HTML-encoded.
             if (!string.IsNullOrEmpty(poi.Get("URL", "")))
             {
                 if (sb.Length > 0) sb.Append("<br>");
@@ -72,21 +74,24 @@ namespace Ixvirel.Renlania.Map.Data
                 if (!string.IsNullOrEmpty(poi.Get("DISPLAY_URL", ""))) url = poi.Get("DISPLAY_URL", "");
 
                 sb.AppendFormat("<strong>{0}</strong><br>", AppStrings.Get("POI.URL", lcid));
-                sb.AppendFormat("<a href='{0}' target='_blank'>{1}</a><br>", poi.Get("URL", ""), url);
+                if (Uri.TryCreate(poi.Get("URL", ""), UriKind.Absolute, out Uri? link) && (link.Scheme == Uri.UriSchemeHttp || link.Scheme == Uri.UriSchemeHttps))
+                    sb.AppendFormat("<a href='{0}' target='_blank'>{1}</a><br>", WebUtility.HtmlEncode(poi.Get("URL", "")), WebUtility.HtmlEncode(url));
+                else
+                    sb.AppendFormat("{0}<br>", WebUtility.HtmlEncode(url));
             }
 
             if (!string.IsNullOrEmpty(poi.Get("PHONE", "")))
             {
                 if (sb.Length > 0) sb.Append("<br>");
                 sb.AppendFormat("<strong>{0}</strong><br>", AppStrings.Get("POI.PHONE", lcid));
-                sb.AppendFormat("{0}<br>", poi.Get("PHONE", ""));
+                sb.AppendFormat("{0}<br>", WebUtility.HtmlEncode(poi.Get("PHONE", "")));
             }
 
             if (!string.IsNullOrEmpty(poi.Get("EMAIL", "")))
             {
                 if (sb.Length > 0) sb.Append("<br>");
                 sb.AppendFormat("<strong>{0}</strong><br>", AppStrings.Get("POI.EMAIL", lcid));
-                sb.AppendFormat("{0}<br>", poi.Get("EMAIL", ""));
+                sb.AppendFormat("{0}<br>", WebUtility.HtmlEncode(poi.Get("EMAIL", "")));
             }
 
             var openingHours = GetOpeningHours(poi, lcid);
