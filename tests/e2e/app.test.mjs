@@ -104,6 +104,21 @@ test("4 POI details: from the list and from the map, information, departures, pi
     await page.waitForTimeout(1500);
     await clickMap(page, 47.3782, 8.5396);
     await page.locator(".desktop-sidebar-slider.visible .left-line-second", { hasText: "Book Corner" }).waitFor();
+
+    // Departures that arrive after another POI was picked do not show under it.
+    let release;
+    const held = new Promise(r => release = r);
+    await page.route("**/PublicTransport**", async r => { await held; await r.continue(); });
+    await page.locator(".desktop-sidebar-slider.visible .header-icon").click();
+    await page.locator(".search-input").fill("bus");
+    await page.locator(".poi-item", { hasText: "Bus Station" }).click();
+    await page.locator(".desktop-sidebar-slider.visible .header-icon").click();
+    await page.locator(".search-input").fill("information");
+    await page.locator(".poi-item", { hasText: "Information Desk" }).click();
+    await page.locator(".desktop-sidebar-slider.visible .left-line-second", { hasText: "Information Desk" }).waitFor();
+    await Promise.all([page.waitForResponse("**/PublicTransport**"), release()]);
+    await page.waitForTimeout(500);
+    assert.equal(await page.locator(".dep-wrapper .line").count(), 0);
     await page.context().close();
 });
 
@@ -135,6 +150,21 @@ test("5 route: start from the list, distance, time, steps, way context, drawn, s
     await page.waitForFunction(() => document.querySelectorAll(".desktop-sidebar-slider.visible .input-container-input")[1]?.value === "Coffee Bar");
     assert.equal(await nav.locator(".input-container-input").first().inputValue(), "Book Corner");
     await page.waitForFunction(() => document.querySelector(".direction-title")?.innerText.endsWith("to Coffee Bar"));
+
+    // Of two overlapping routes, the older one, arriving last, is dropped.
+    let release;
+    const held = new Promise(r => release = r);
+    await page.route("**/API/Calc**", async r => { await held; await r.continue(); }, { times: 1 });
+    for (const [typed, name] of [["burger", "Burger Place"], ["pharm", "Pharmacy"]]) {
+        await nav.locator(".input-container-input").first().click();
+        await nav.locator(".input-container-input").first().fill(typed);
+        await nav.locator(".navigation-bottom-item", { hasText: name }).click();
+    }
+    const newer = (await (await page.waitForResponse("**/API/Calc**")).json())[0].Distance.Text;
+    await nav.locator(".data-amount", { hasText: new RegExp(`^${newer}$`) }).waitFor();
+    await Promise.all([page.waitForResponse("**/API/Calc**"), release()]);
+    await page.waitForTimeout(500);
+    assert.equal((await texts(nav, ".data-amount"))[0], newer);
     await page.context().close();
 
     // Across levels: to the stairs, up, to the destination.

@@ -97,12 +97,15 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Data
             await CalcRouteAsync();
         }
 
+        int calcCount;
+
         /// <summary>
         /// Needs a POI, a start and RouteDisplayed. Any failure, including a COORD that will not
-        /// parse, clears the route.
+        /// parse, clears the route. Only the latest calculation sets the route.
         /// </summary>
         private async Task CalcRouteAsync()
         {
+            int calc = ++calcCount;
             if (SelectedPOI == null || SelectedStart == null || !RouteDisplayed)
             {
                 await SetRouteAsync(null);
@@ -115,11 +118,11 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Data
                 OnlinePos dest = new OnlinePos(SelectedPOI.Get("COORD", ""));
                 string context = RouteContext.GetContext(start, dest);
                 LocRouteCalcResult result = await new LocRouteAPI(Location.Instance.APIKey).CalcAsync(HttpClient, start, dest, this.LCID.ToString(), context);
-                await SetRouteAsync(result);
+                if (calc == calcCount) await SetRouteAsync(result);
             }
             catch
             {
-                await SetRouteAsync(null);
+                if (calc == calcCount) await SetRouteAsync(null);
             }
         }
 

@@ -43,7 +43,9 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
                 if (poi is null || !poi.Has("PUBLIC_TRANSPORT_ID"))
                     return;
 
-                Departures = await PublicTransportAPI.GetAsync(poi.Get("PUBLIC_TRANSPORT_ID", ""), poi.Get("PUBLIC_TRANSPORT_TRACK", ""));
+                List<Departure> departures = await PublicTransportAPI.GetAsync(poi.Get("PUBLIC_TRANSPORT_ID", ""), poi.Get("PUBLIC_TRANSPORT_TRACK", ""));
+                // A reply that arrives after another POI was selected is dropped.
+                if (poi == Data.SelectedPOI) Departures = departures;
                 StateHasChanged();
             }
             catch { }

@@ -40,7 +40,9 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
                 var poi = Data.SelectedPOI;
                 if (poi != null && poi.Has("PUBLIC_TRANSPORT_ID"))
                 {
-                    Departures = await PublicTransportAPI.GetAsync(poi.Get("PUBLIC_TRANSPORT_ID", ""), poi.Get("PUBLIC_TRANSPORT_TRACK", ""));
+                    List<Departure> departures = await PublicTransportAPI.GetAsync(poi.Get("PUBLIC_TRANSPORT_ID", ""), poi.Get("PUBLIC_TRANSPORT_TRACK", ""));
+                    // A reply that arrives after another POI was selected is dropped.
+                    if (poi == Data.SelectedPOI) Departures = departures;
 
                     StateHasChanged();
                 }
