@@ -39,6 +39,11 @@ test("10 mobile categories: category and subcategory chips, the POI strip, a pic
     await page.locator(CHIPS, { hasText: "Fashion" }).click();
     await page.waitForFunction(() => document.querySelectorAll(".category-scroll .scroll-item").length === 2);
     assert.deepEqual(await texts(page, ".category-scroll .poi-name"), ["Fashion Store", "Shoe Shop"]);
+    await until(page, s => s.pois.features.length === 2);
+    // Fashion again clears it: the whole category again, on the strip and the map.
+    await page.locator(CHIPS, { hasText: "Fashion" }).click();
+    await page.waitForFunction(() => document.querySelectorAll(".category-scroll .scroll-item").length === 4);
+    await until(page, s => s.pois.features.length === 4);
     await page.locator(".scroll-item", { hasText: "Shoe Shop" }).click();
     await page.locator(".poi-details.visible .details-name", { hasText: "Shoe Shop" }).waitFor();
     await until(page, s => s.level === 1 && s.pin.features.length === 1);

@@ -195,9 +195,9 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
             this.HidePOIDetails();
             this.StateHasChanged();
 
-            // The POI layer is filtered by the clicked item, whether it is a category or a
-            // sub-category, even when a sub-category click has just cleared the selection.
-            _ = MapView.SetGeoJsonDataAsync("loc-pois", this.Location.POIs.GetGeoJson(category, null, this.UserSettings));
+            // The POI layer is filtered by the selected category and sub-category, so clearing the
+            // sub-category shows the whole category again.
+            _ = MapView.SetGeoJsonDataAsync("loc-pois", this.Location.POIs.GetGeoJson(this.UserSettings.Categories.FirstOrDefault(c => c.uid == this.SelectedCategoryId), this.SelectedSubCategory, this.UserSettings));
         }
 
         private void OnClickLevel(int level)
@@ -344,6 +344,8 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
             this.CurrentLevel = this.MapView.GetLevel();
 
             this.Is3D = await this.MapView.Is3DAsync();
+            // An event of the map, not an EventCallback, so the level buttons re-render by hand.
+            this.StateHasChanged();
 
             // Keeps the level button strip in step with the level the map opened on.
             _ = this.JsRuntime.InvokeVoidAsync("ScrollToLevel", this.MapView.GetLevel());
