@@ -87,8 +87,8 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
                 // The level is switched only when it differs, and before fitting, so the bounds
                 // are shown on the step's own level.
                 if (mapView.GetLevel() != bounds.Level)
-                    mapView.SetLevelAsync(bounds.Level);
-                mapView.FitBoundsAsync(bounds.Lat1, bounds.Lon1, bounds.Lat2, bounds.Lon2);
+                    await mapView.SetLevelAsync(bounds.Level);
+                await mapView.FitBoundsAsync(bounds.Lat1, bounds.Lon1, bounds.Lat2, bounds.Lon2);
             }
         }
 

@@ -210,7 +210,8 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
             CurrentLevel = MapView.GetLevel();
 
             Is3D = await MapView.Is3DAsync();
-
+            // An event of the map, not an EventCallback, so the level buttons re-render by hand.
+            StateHasChanged();
 
             // Not awaited, so the level list may scroll after this method carries on.
             JsRuntime.InvokeVoidAsync("ScrollToLevel", MapView.GetLevel());

@@ -30,9 +30,9 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
         /// <summary>
         /// Reports the place's uid; the caller decides what selecting it does.
         /// </summary>
-        private void ScrollItemClicked(GeoObj poi)
+        private Task ScrollItemClicked(GeoObj poi)
         {
-            ItemClicked.InvokeAsync(poi.uid);
+            return ItemClicked.InvokeAsync(poi.uid);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)

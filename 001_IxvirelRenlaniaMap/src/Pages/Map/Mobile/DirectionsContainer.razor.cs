@@ -53,11 +53,10 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
             {
                 if (map.GetLevel() != rect.Level)
                 {
-                    // Level is switched first so the fitted box is shown on the step's floor;
-                    // neither call is awaited.
-                    map.SetLevelAsync(rect.Level);
+                    // Level is switched first so the fitted box is shown on the step's floor.
+                    await map.SetLevelAsync(rect.Level);
                 }
-                map.FitBoundsAsync(rect.Lat1, rect.Lon1, rect.Lat2, rect.Lon2);
+                await map.FitBoundsAsync(rect.Lat1, rect.Lon1, rect.Lat2, rect.Lon2);
             }
         }
 

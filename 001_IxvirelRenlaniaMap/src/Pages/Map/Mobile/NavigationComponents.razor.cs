@@ -61,13 +61,13 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
                 // on.
                 if (mapView.GetLevel() != surroundingRect.Level)
                 {
-                    mapView.SetLevelAsync(surroundingRect.Level);
+                    await mapView.SetLevelAsync(surroundingRect.Level);
                 }
-                mapView.FitBoundsAsync(surroundingRect.Lat1, surroundingRect.Lon1, surroundingRect.Lat2, surroundingRect.Lon2);
+                await mapView.FitBoundsAsync(surroundingRect.Lat1, surroundingRect.Lon1, surroundingRect.Lat2, surroundingRect.Lon2);
             }
         }
 
-        private void StepLeft()
+        private async Task StepLeft()
         {
             // The bounds check keeps the index inside Steps even if the arrow was clicked while
             // hidden.
@@ -76,17 +76,17 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
                 currentStepIndex--;
                 // Re-render before moving the map so the instruction panel updates at once.
                 StateHasChanged();
-                OnRouteStep(this.Route.Data.Steps[currentStepIndex]);
+                await OnRouteStep(this.Route.Data.Steps[currentStepIndex]);
             }
         }
 
-        private void StepRight()
+        private async Task StepRight()
         {
             if (currentStepIndex < this.Route.Data.Steps.Count - 1)
             {
                 currentStepIndex++;
                 StateHasChanged();
-                OnRouteStep(this.Route.Data.Steps[currentStepIndex]);
+                await OnRouteStep(this.Route.Data.Steps[currentStepIndex]);
             }
         }
     }
