@@ -32,13 +32,14 @@ test("13 MapView: my location with style, colour and accuracy; tracking follows 
     await page.context().close();
 });
 
-test("14 MapLevels: the levels, a click shows that level", async () => {
+test("14 MapLevels: the active building's levels, a click shows that level", async () => {
     const page = await openExample();
-    assert.deepEqual(await page.locator(".map-level").allInnerTexts(), ["3", "2", "1", "0"]);
+    // The view opens in T1, which has three of the location's four levels.
+    assert.deepEqual(await page.locator(".map-level").allInnerTexts(), ["3", "2", "1"]);
     assert.equal(await page.locator(".map-level-selected").innerText(), "2");
-    await page.locator(".map-level", { hasText: "0" }).click();
-    await until(page, s => s.level === -2);
-    assert.equal(await page.locator(".map-level-selected").innerText(), "0");
+    await page.locator(".map-level", { hasText: "1" }).click();
+    await until(page, s => s.level === -1);
+    assert.equal(await page.locator(".map-level-selected").innerText(), "1");
     await page.context().close();
 });
 

@@ -163,6 +163,8 @@ namespace Ixvirel.RCL.Base.Map
                     }
                 }
             }
+
+            ActiveBuilding = GetActiveBuilding();
         }
 
         /// <summary>

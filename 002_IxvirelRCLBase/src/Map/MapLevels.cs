@@ -86,8 +86,9 @@ namespace Ixvirel.RCL.Base.Map
 
             mapView.Events.LevelChanged += Events_LevelChanged;
 
-            // Read once here. UpdateAsync is never called, so the list does not follow later map
-            // moves between buildings.
+            // Read once here: the levels of the building at the view's centre, or of the
+            // location. UpdateAsync is never called, so the list does not follow later map moves
+            // between buildings.
             levels = mapLevelUtil.Levels;
 
             StateHasChanged();
