@@ -47,8 +47,8 @@ namespace Ixvirel.RCL.Base.Map
         DotNetObjectReference<MapView> objRef;
         MapMyLocationStyle myLocationStyle;
         /// <summary>
-        /// Static and shared by all instances; an entry is added on first render, and this file
-        /// never removes one.
+        /// Static and shared by all instances; an entry is added on first render and removed at
+        /// Dispose.
         /// </summary>
         static SortedList<string, MapEvents> eventsByMapID = new SortedList<string, MapEvents>();
 
@@ -243,8 +243,8 @@ namespace Ixvirel.RCL.Base.Map
 
         /// <summary>
         /// Returns true and stores the new hash when the layer is new or its data changed. The hash
-        /// is stored before the send, so if the send fails the same data is skipped later. Equal
-        /// hashes from different strings would also be skipped.
+        /// is stored before the send, and dropped again if the send fails. Equal hashes from
+        /// different strings would also be skipped.
         /// </summary>
         private bool MustUpdate(string sourceID, string data)
         {
@@ -265,11 +265,12 @@ namespace Ixvirel.RCL.Base.Map
 
         public async Task SetGeoJsonDataAsync(IEnumerable<MapGeoJsonData> data)
         {
+            List<MapGeoJsonData> toUpdate = null;
             try
             {
                 // ToList forces MustUpdate to run once for each item before sending, and only the
                 // changed layers go out in one batch.
-                List<MapGeoJsonData> toUpdate = data.Where(n => MustUpdate(n)).ToList();
+                toUpdate = data.Where(n => MustUpdate(n)).ToList();
                 if (toUpdate.Count == 0)
                 {
                     return;
@@ -280,6 +281,8 @@ namespace Ixvirel.RCL.Base.Map
             }
             catch (Exception)
             {
+                // The data did not arrive, so the same data must be sent again next time.
+                toUpdate?.ForEach(n => hashByLayerID.Remove(n.LayerID));
             }
         }
 
@@ -579,6 +582,7 @@ namespace Ixvirel.RCL.Base.Map
         /// </summary>
         public void Dispose()
         {
+            eventsByMapID.Remove(MapID);
             JsRuntime.InvokeAsync<bool>("JsRuntime_MapDisposeAsync", MapID);
             objRef?.Dispose();
         }
