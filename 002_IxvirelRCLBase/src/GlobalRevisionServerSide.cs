@@ -39,9 +39,8 @@ namespace Ixvirel.RCL.Base
         public async Task InitRevisionAsync(string apiKey, string env = "")
         {
             await UpdateRevisionAsync(apiKey, env);
-            if (!isTaskRunning)
+            if (!Interlocked.Exchange(ref isTaskRunning, true))
             {
-                isTaskRunning = true;
 #pragma warning disable CS4014
                 RunUpdatesAsync(apiKey, env);
 #pragma warning restore CS4014

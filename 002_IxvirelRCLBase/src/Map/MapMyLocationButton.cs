@@ -66,6 +66,10 @@ namespace Ixvirel.RCL.Base.Map
 
         private async Task OnMyLocationClick()
         {
+            // Before InitAsync there is no map to step.
+            if (mapView == null)
+                return;
+
             var mode = mapView.GetTrackingMode();
 
             // Each click steps through None, Position, PositionAndCompass and back to None. Any

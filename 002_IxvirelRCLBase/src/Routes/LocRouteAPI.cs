@@ -19,12 +19,11 @@ namespace Ixvirel.RCL.Base.Routes
         }
 
         /// <summary>
-        /// Uses the current culture and then swaps commas for dots, so 48,5 becomes 48.5. Thousands
-        /// grouping is not produced by the default format.
+        /// Uses the invariant culture, so 48.5 is written with a dot and a plain minus sign.
         /// </summary>
         private string ToString(double val)
         {
-            return val.ToString().Replace(",", ".");
+            return val.ToString(CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -35,9 +34,9 @@ namespace Ixvirel.RCL.Base.Routes
         {
             try
             {
-                // The level is written with the current culture, and the lcid is upper-cased
-                // before it is sent.
-                string url = string.Format("https://routes.webservices.ixvirel.com/API/Calc?apikey={0}&startlat={1}&startlon={2}&startlevel={3}&endlat={4}&endlon={5}&endlevel={6}&lcid={7}&context={8}", APIKey, ToString(from.Latitude), ToString(from.Longitude), from.Level, ToString(to.Latitude), ToString(to.Longitude), to.Level, lcid.ToUpper(), context);
+                // Everything is written with the invariant culture, the lcid is upper-cased and
+                // the context escaped before it is sent.
+                string url = string.Format(CultureInfo.InvariantCulture, "https://routes.webservices.ixvirel.com/API/Calc?apikey={0}&startlat={1}&startlon={2}&startlevel={3}&endlat={4}&endlon={5}&endlevel={6}&lcid={7}&context={8}", APIKey, ToString(from.Latitude), ToString(from.Longitude), from.Level, ToString(to.Latitude), ToString(to.Longitude), to.Level, lcid.ToUpperInvariant(), Uri.EscapeDataString(context));
                 return new LocRouteCalcResult(new LocRoute(await httpClient.GetStringAsync(url)));
             }
             catch (Exception)
@@ -56,7 +55,7 @@ namespace Ixvirel.RCL.Base.Routes
             {
                 string latitude = coord.Latitude.ToString(CultureInfo.InvariantCulture);
                 string longitude = coord.Longitude.ToString(CultureInfo.InvariantCulture);
-                string level = coord.Level.ToString();
+                string level = coord.Level.ToString(CultureInfo.InvariantCulture);
                 string url = $"https://routes.webservices.ixvirel.com/API/Instructions?routeUID={routeUID}&lat={latitude}&lon={longitude}&level={level}";
                 return JsonConvert.DeserializeObject<InstructionsModel>(await httpClient.GetStringAsync(url));
             }
