@@ -23,6 +23,6 @@ namespace Ixvirel.Renlania.Map.Data
 
         public string RouteContext_Normal { get; set; } = "";
         public string RouteContext_Access { get; set; } = "";
-        public int TimezonOffset { get; set; }
+        public int TimezoneOffset { get; set; }
     }
 }

@@ -15,13 +15,13 @@ namespace Ixvirel.Renlania.Map.Data
     /// </summary>
     public class POIs
     {
-        private string rooJson = "";
+        private string rootJson = "";
 
         public async Task LoadAsync(HttpClient httpClient, string rev)
         {
             string url = "https://tiles.example/api/geojson/pois/YOUR_API_KEY/" + rev + "?filter=&env=Production";
-            rooJson = await httpClient.GetStringAsync(url);
-            root = JsonConvert.DeserializeObject<Root>(rooJson);
+            rootJson = await httpClient.GetStringAsync(url);
+            root = JsonConvert.DeserializeObject<Root>(rootJson);
         }
 
         private Root root;
@@ -61,7 +61,7 @@ namespace Ixvirel.Renlania.Map.Data
         public string GetGeoJson(GeoObj selectedCategory, GeoObj selectedSubCategory, UserSettings userSettings)
         {
             // With no category selected the unfiltered JSON exactly as downloaded is returned.
-            if (selectedCategory == null) return rooJson;
+            if (selectedCategory == null) return rootJson;
 
             var pois = userSettings.POIs.Where(p => !string.IsNullOrEmpty(p.Get("NAME", ""))).ToList();
             // Uses a substring match, because CATEGORY and SUBCATEGORIES hold lists of uids in one

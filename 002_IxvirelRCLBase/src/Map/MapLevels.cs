@@ -37,14 +37,13 @@ namespace Ixvirel.RCL.Base.Map
                 __builder.AddAttribute(2, "class", "map-levels");
                 __builder.AddMarkupContent(3, "\r\n");
 
-                foreach (var _level in levels)
+                // Each loop pass gets its own variable, so each click handler opens its own level.
+                foreach (var level in levels)
                 {
-                    // Each loop pass gets its own copy, so each click handler opens its own level.
-                    MapLevelUtil.MapLevelJson level = _level; // for the closure
                     string strLevelCSSClass = "map-level";
                     string strLevelDivCSSClass = "map-level-label";
 
-                    if (_level.id == currentLevel)
+                    if (level.id == currentLevel)
                     {
                         strLevelCSSClass += " map-level-selected";
                         strLevelDivCSSClass += " map-level-label-selected";
@@ -57,7 +56,7 @@ namespace Ixvirel.RCL.Base.Map
                     __builder.AddMarkupContent(8, "\r\n                ");
                     __builder.OpenElement(9, "div");
                     __builder.AddAttribute(10, "class", (strLevelDivCSSClass));
-                    __builder.AddContent(11, _level.name);
+                    __builder.AddContent(11, level.name);
                     __builder.CloseElement();
                     __builder.AddMarkupContent(12, "\r\n            ");
                     __builder.CloseElement();

@@ -440,9 +440,9 @@ namespace Ixvirel.RCL.Base.Map
             await JsRuntime.InvokeAsync<bool>("JsRuntime_FitBoundsAsync", MapID, lat1, lng1, lat2, lng2);
         }
 
-        public async Task RotateToAsync(double orientationInDegress)
+        public async Task RotateToAsync(double orientationInDegrees)
         {
-            await JsRuntime.InvokeAsync<bool>("JsRuntime_RotateTo", MapID, orientationInDegress);
+            await JsRuntime.InvokeAsync<bool>("JsRuntime_RotateTo", MapID, orientationInDegrees);
         }
 
         public async Task<double> GetBearingAsync()

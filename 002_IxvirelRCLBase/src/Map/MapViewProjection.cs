@@ -28,13 +28,13 @@ namespace Ixvirel.RCL.Base.Map
         public OnlineLatLon ToCoord(double x, double y)
         {
             // Compute delta between coordinates.
-            double dx = Area.upperRightCoord.lat - Area.upperLeftCoord.lat;
+            double latAcross = Area.upperRightCoord.lat - Area.upperLeftCoord.lat;
             // The view is treated as a parallelogram spanned from the upper left corner: the first
             // two values are the latitude change along the top and left edges, the last two the
             // longitude change.
-            double dy = Area.lowerLeftCoord.lat - Area.upperLeftCoord.lat;
-            double dlat = Area.upperRightCoord.lng - Area.upperLeftCoord.lng;
-            double dlon = Area.lowerLeftCoord.lng - Area.upperLeftCoord.lng;
+            double latDown = Area.lowerLeftCoord.lat - Area.upperLeftCoord.lat;
+            double lonAcross = Area.upperRightCoord.lng - Area.upperLeftCoord.lng;
+            double lonDown = Area.lowerLeftCoord.lng - Area.upperLeftCoord.lng;
 
             // Linear interpolation
             double lX = (x - Area.upperLeftPoint.x) / Area.upperRightPoint.x;
@@ -43,10 +43,8 @@ namespace Ixvirel.RCL.Base.Map
             double lY = (y - Area.upperLeftPoint.y) / Area.lowerLeftPoint.y;
 
             // Compute new coordinates.
-            double lat = Area.upperLeftCoord.lat + lX * dx + lY * dy;
-            // The names dlat and dlon hold longitude deltas; only their use in these formulas is
-            // meaningful.
-            double lon = Area.upperLeftCoord.lng + lX * dlat + lY * dlon;
+            double lat = Area.upperLeftCoord.lat + lX * latAcross + lY * latDown;
+            double lon = Area.upperLeftCoord.lng + lX * lonAcross + lY * lonDown;
 
             return new OnlineLatLon(lat, lon);
         }
@@ -137,58 +135,58 @@ namespace Ixvirel.RCL.Base.Map
         public OnlinePoint ToPoint(double lat, double lon)
         {
             // Compute delta between coordinates.
-            double dx = Area.upperRightCoord.lat - Area.upperLeftCoord.lat;
-            double dy = Area.lowerLeftCoord.lat - Area.upperLeftCoord.lat;
-            double dlat = Area.upperRightCoord.lng - Area.upperLeftCoord.lng;
-            double dlon = Area.lowerLeftCoord.lng - Area.upperLeftCoord.lng;
+            double latAcross = Area.upperRightCoord.lat - Area.upperLeftCoord.lat;
+            double latDown = Area.lowerLeftCoord.lat - Area.upperLeftCoord.lat;
+            double lonAcross = Area.upperRightCoord.lng - Area.upperLeftCoord.lng;
+            double lonDown = Area.lowerLeftCoord.lng - Area.upperLeftCoord.lng;
 
             double lx = 0, ly = 0;
 
             // Inverts ToCoord. When one of the four edge deltas is zero the 2x2 system falls apart
             // into two simple divisions, so the zero cases are handled first to avoid dividing by
-            // zero. If two deltas are zero, e.g. dx and dy, this still divides by zero.
-            if (dx == 0)
+            // zero. If two deltas are zero, e.g. latAcross and latDown, this still divides by zero.
+            if (latAcross == 0)
             {
                 // Calc ly, values 0..1
-                ly = (lat - Area.upperLeftCoord.lat) / dy;
+                ly = (lat - Area.upperLeftCoord.lat) / latDown;
 
                 // Now calc lx, values 0..1
-                lx = (lon - Area.upperLeftCoord.lng - ly * dlon) / dlat;
+                lx = (lon - Area.upperLeftCoord.lng - ly * lonDown) / lonAcross;
             }
-            else if (dy == 0)
+            else if (latDown == 0)
             {
                 // Calc lx, values 0..1
-                lx = (lat - Area.upperLeftCoord.lat) / dx;
+                lx = (lat - Area.upperLeftCoord.lat) / latAcross;
 
                 // Now calc ly, values 0..1
-                ly = (lon - Area.upperLeftCoord.lng - lx * dlat) / dlon;
+                ly = (lon - Area.upperLeftCoord.lng - lx * lonAcross) / lonDown;
             }
-            else if (dlon == 0)
+            else if (lonDown == 0)
             {
                 // Calc lx, values 0..1
-                lx = (lon - Area.upperLeftCoord.lng) / dlat;
+                lx = (lon - Area.upperLeftCoord.lng) / lonAcross;
 
                 // Now calc ly, values 0..1
-                ly = (lat - Area.upperLeftCoord.lat - lx * dx) / dy;
+                ly = (lat - Area.upperLeftCoord.lat - lx * latAcross) / latDown;
             }
-            else if (dlat == 0)
+            else if (lonAcross == 0)
             {
                 // Calc ly, values 0..1
-                ly = (lon - Area.upperLeftCoord.lng) / dlon;
+                ly = (lon - Area.upperLeftCoord.lng) / lonDown;
 
                 // Now calc lx, values 0..1
-                lx = (lat - Area.upperLeftCoord.lat - ly * dy) / dx;
+                lx = (lat - Area.upperLeftCoord.lat - ly * latDown) / latAcross;
             }
             else
             {
                 // General case: solves the two linear equations of ToCoord for lx, then
                 // substitutes back for ly.
-                double newDy = (lon - Area.upperLeftCoord.lng) / dlon;
-                double newDx = dx - dlat / dlon * dy;
+                double newDy = (lon - Area.upperLeftCoord.lng) / lonDown;
+                double newDx = latAcross - lonAcross / lonDown * latDown;
 
                 // Compute new coordinates.
-                lx = (lat - Area.upperLeftCoord.lat - newDy * dy) / newDx;
-                ly = (lon - Area.upperLeftCoord.lng) / dlon - lx * dlat / dlon;
+                lx = (lat - Area.upperLeftCoord.lat - newDy * latDown) / newDx;
+                ly = (lon - Area.upperLeftCoord.lng) / lonDown - lx * lonAcross / lonDown;
             }
 
             // Scales the fractions back to pixels, the exact reverse of the interpolation in

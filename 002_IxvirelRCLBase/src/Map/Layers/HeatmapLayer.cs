@@ -24,7 +24,7 @@ namespace Ixvirel.RCL.Base.Map.Layers
         /// The resource path uses a fixed namespace prefix. If the resource is missing, the stream
         /// is null and StreamReader throws.
         /// </summary>
-        private string GetEmbbededResource(string fileName)
+        private string GetEmbeddedResource(string fileName)
         {
             Assembly _assembly = this.GetType().Assembly;
             string resourcePath = "Ixvirel.Blazor.Apps.BaseAppLib.Map.Layers." + fileName;
@@ -93,8 +93,8 @@ namespace Ixvirel.RCL.Base.Map.Layers
 
         public override async Task<MapLayer> InitAsync()
         {
-            await base.MapView.AddLayerAsync(GetEmbbededResource("HeatmapLayer.json"));
-            await base.MapView.AddLayerAsync(GetEmbbededResource("HeatmapPointLayer.json"));
+            await base.MapView.AddLayerAsync(GetEmbeddedResource("HeatmapLayer.json"));
+            await base.MapView.AddLayerAsync(GetEmbeddedResource("HeatmapPointLayer.json"));
             await ApplyGeoJsonAsync();
             // The handler is added after the first draw and is never removed.
             base.MapView.Events.LevelChanged += Events_LevelChanged;

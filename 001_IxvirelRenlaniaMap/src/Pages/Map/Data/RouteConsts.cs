@@ -18,20 +18,20 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Data
         /// </summary>
         public static string GetDirectionImage(Route.Step step)
         {
-            string folder = "dir_straight.png";
+            string image = "dir_straight.png";
             if (step.Next == null) {
-                folder = "dir_reached.png";
+                image = "dir_reached.png";
             } else if (step.Direction == Upstairs) {
-                folder = "dir_up.png";
+                image = "dir_up.png";
             } else if (step.Direction == Downstairs) {
-                folder = "dir_down.png";
+                image = "dir_down.png";
             } else if (step.Direction == Left) {
-                folder = "dir_left.png";
+                image = "dir_left.png";
             } else if (step.Direction == Right) {
-                folder = "dir_right.png";
+                image = "dir_right.png";
             }
 
-            return "/icons/" + folder;
+            return "/icons/" + image;
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Data
 
             foreach (var item in contextItems)
             {
-                if (item.Fullfills(start, dest))
+                if (item.Fulfills(start, dest))
                 {
                     return item.Context;
                 }

@@ -40,7 +40,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Data
         }
 
         /// <summary>
-        /// Null, empty or unparsable input yields an empty list, which makes Fullfills always false
+        /// Null, empty or unparsable input yields an empty list, which makes Fulfills always false
         /// for that side. Up to five areas are kept, in AREA1..AREA5 order, skipping null or empty
         /// ones.
         /// </summary>
@@ -90,7 +90,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Data
         /// <summary>
         /// Both ends must match; an empty From or To list never matches.
         /// </summary>
-        public bool Fullfills(OnlinePos start, OnlinePos dest)
+        public bool Fulfills(OnlinePos start, OnlinePos dest)
         {
             if (!IsInside(From, start)) return false;
             if (!IsInside(To, dest)) return false;

@@ -7,7 +7,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Data
     /// <summary>
     /// Holds no members.
     /// </summary>
-    public class RouteUtilscs
+    public class RouteUtils
     {
     }
 }
