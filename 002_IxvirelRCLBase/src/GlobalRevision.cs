@@ -9,7 +9,7 @@ namespace Ixvirel.RCL.Base
     public class GlobalRevision
     {
         public string Revision { get; set; } = "1";
-        private async Task<bool>WriteCookieAsync(IJSRuntime runtime, string name, string value)
+        private async Task<bool> WriteCookieAsync(IJSRuntime runtime, string name, string value)
         {
             try
             {
@@ -39,7 +39,7 @@ namespace Ixvirel.RCL.Base
         /// </summary>
         private async Task UpdateRevisionAsync(IJSRuntime runtime, HttpClient httpClient, string apiKey, string env = "")
         {
-            string storageKey = apiKey.ToString().ToUpper() + "_REV_" + env;
+            string storageKey = apiKey.ToUpper() + "_REV_" + env;
             // The random rnd parameter makes every request URL unique, so no cached response can
             // return a stale revision.
             string url = "https://tilesservices.webservices.ixvirel.com/api/geojson/revision/{apiKey}?rnd=" + Guid.NewGuid().ToString();
@@ -69,7 +69,7 @@ namespace Ixvirel.RCL.Base
         /// </summary>
         public async Task InitRevisionAsync(IJSRuntime runtime, HttpClient httpClient, string apiKey, string env = "")
         {
-            string storageKey = apiKey.ToString().ToUpper() + "_REV_" + env;
+            string storageKey = apiKey.ToUpper() + "_REV_" + env;
             Revision = await GetCookieAsync(runtime, storageKey);
             if (string.IsNullOrEmpty(Revision))
             {

@@ -24,7 +24,7 @@ namespace Ixvirel.Renlania.Map.Business
         {
             // stationID and track are inserted into the query string without URL encoding.
             string url = "https://app-services.example/PublicTransport?stationID=" + stationID + "&track=" + track;
-            return JsonConvert.DeserializeObject < List < Departure > >(await HttpClient.GetStringAsync(url));
+            return JsonConvert.DeserializeObject<List<Departure>>(await HttpClient.GetStringAsync(url));
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Ixvirel.Renlania.Map.Data
 
         }
 
-        private static SortedList <AppLCID, Strings> stringsByLCID = new SortedList<AppLCID, Strings>();
+        private static SortedList<AppLCID, Strings> stringsByLCID = new SortedList<AppLCID, Strings>();
 
         public static void Put(AppLCID lcid, List<GeoObj> source)
         {

@@ -94,7 +94,6 @@ namespace Ixvirel.Renlania.Map.Data
             await SetStartUpParamsAsync();
 
             await GlobalRevisionServerSide.InitRevisionAsync(Config.Instance.APIKey, "");
-            globalRevision.Equals(GlobalRevisionServerSide.Revision);
         }
 
         public static async Task LoadDataAsync(HttpClient httpClient, GlobalRevisionServerSide GlobalRevisionServerSide)
@@ -131,8 +130,6 @@ namespace Ixvirel.Renlania.Map.Data
 
                 var enStrings = await new GeoObjAPI(config.APIKey, "en").QueryAsync(httpClient, "MEPLAN_LOCALIZATION", globalRevision);
                 AppStrings.Put(AppLCID.en, enStrings);
-
-                api = new GeoObjAPI(location.APIKey, Config.Instance.LCID);
 
                 foreach (AppLCID lcid in Enum.GetValues(typeof(AppLCID)))
                 {

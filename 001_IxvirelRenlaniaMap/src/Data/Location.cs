@@ -24,7 +24,7 @@ namespace Ixvirel.Renlania.Map.Data
         public OnlinePos Coord { get; set; } = new OnlinePos(47.377890908986224, 8.540231287479402, 0);
         public int LocationID { get; set; } = 101997;
         public string Title { get; set; } = "-";
-        public SortedList<AppLCID, List<GeoObj>> POIsByLCID { get; set; } = new SortedList< AppLCID, List<GeoObj>>();
+        public SortedList<AppLCID, List<GeoObj>> POIsByLCID { get; set; } = new SortedList<AppLCID, List<GeoObj>>();
         public List<Level> Levels { get; set; } = new List<Level>();
 
         public List<GeoObj> WayContexts { get; set; }

@@ -99,9 +99,7 @@ namespace Ixvirel.Renlania.Map.Pages
                 if (string.IsNullOrEmpty(id)) return null;
                 id = id.ToLower();
 
-                GeoObj p = UserSettings.POIs.FirstOrDefault(p => p.Get("EXTERNALID", "").ToLower().Equals(id) || p.Get("NAME", "").ToLower().Equals(id));
-                if (p == null) return null;
-                return p;
+                return UserSettings.POIs.FirstOrDefault(p => p.Get("EXTERNALID", "").ToLower().Equals(id) || p.Get("NAME", "").ToLower().Equals(id));
             }
             catch
             {
@@ -346,8 +344,8 @@ namespace Ixvirel.Renlania.Map.Pages
                 if (string.IsNullOrEmpty(displayId)) return;
 
                 Dictionary<String, String> m = await ODBAPI.GetAsync("FLIGHTDISPLAY", displayId);
-                if (m.ContainsKey("MAPZOOM")) openParams.MapZoom = new Ixvirel.NET.OnlineDB.OnlineMapZoom(m["MAPZOOM"]);
-                if (m.ContainsKey("COORD")) openParams.MyLocation = new Ixvirel.NET.OnlineDB.OnlinePos(m["COORD"]);
+                if (m.ContainsKey("MAPZOOM")) openParams.MapZoom = new OnlineMapZoom(m["MAPZOOM"]);
+                if (m.ContainsKey("COORD")) openParams.MyLocation = new OnlinePos(m["COORD"]);
             }
             catch (Exception)
             {

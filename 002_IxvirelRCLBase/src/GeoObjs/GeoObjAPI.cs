@@ -26,9 +26,7 @@ namespace Ixvirel.RCL.Base.GeoObjs
         public async Task<List<GeoObj>> QueryAsync(HttpClient httpClient, string type, string revision, string[] properties = null)
         {
             var url = $"https://tiles.mapvendor.example/api/geoobj/json-query/{APIKey}/{LCID}/{revision}?type={type}";
-            var task = httpClient.GetStringAsync(url);
-            var geoObjs = JsonConvert.DeserializeObject<List<GeoObj>>(await task);
-            return geoObjs;
+            return JsonConvert.DeserializeObject<List<GeoObj>>(await httpClient.GetStringAsync(url));
         }
     }
 }

@@ -29,10 +29,10 @@ namespace Ixvirel.RCL.Base.Map
                 __builder.AddContent(0, "    ");
                 __builder.OpenElement(1, "div");
                 __builder.AddAttribute(2, "class", "map-3d-button");
-                __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(3, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, new System.Func<Task>(this.OnToggleClick)));
+                __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(3, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnToggleClick));
                 __builder.AddMarkupContent(4, "\r\n        ");
                 __builder.OpenElement(5, "img");
-                __builder.AddAttribute(6, "src", (GetImageURL()));
+                __builder.AddAttribute(6, "src", GetImageURL());
                 __builder.AddAttribute(7, "class", "map-3d-button-image");
                 __builder.CloseElement();
                 __builder.AddMarkupContent(8, "\r\n    ");
@@ -54,9 +54,7 @@ namespace Ixvirel.RCL.Base.Map
         {
             this.mapView = mapView;
 
-            var tmp3D = await this.mapView.Is3DAsync();
-
-            is3D = tmp3D;
+            is3D = await this.mapView.Is3DAsync();
 
             // Called by hand because InitAsync is invoked from outside Blazor's lifecycle, so no
             // re-render happens on its own.

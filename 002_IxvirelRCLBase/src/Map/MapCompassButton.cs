@@ -21,12 +21,12 @@ namespace Ixvirel.RCL.Base.Map
         {
             __builder.OpenElement(0, "div");
             __builder.AddAttribute(1, "class", "map-compass");
-            __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(2, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, new System.Func<Task>(this.OnCompassClick)));
+            __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(2, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnCompassClick));
             __builder.AddMarkupContent(3, "\r\n    ");
             __builder.OpenElement(4, "img");
-            __builder.AddAttribute(5, "src", ("/icons/map_compass.png"));
+            __builder.AddAttribute(5, "src", "/icons/map_compass.png");
             __builder.AddAttribute(6, "class", "compass-image");
-            __builder.AddAttribute(7, "style", (GetCSSStyle()));
+            __builder.AddAttribute(7, "style", GetCSSStyle());
             __builder.CloseElement();
             __builder.AddMarkupContent(8, "\r\n");
             __builder.CloseElement();
@@ -47,19 +47,15 @@ namespace Ixvirel.RCL.Base.Map
             // while the map lives.
             this.mapView.Events.Rotate += Map_OnRotate;
 
-            var tmpBearing = await mapView.GetBearingAsync();
-
             // Cast truncates fractions of a degree, e.g. 12.9 becomes 12.
-            bearing = (int)tmpBearing;
+            bearing = (int)await mapView.GetBearingAsync();
 
             StateHasChanged();
         }
 
         private async Task Map_OnRotate()
         {
-            var tmpBearing = await mapView.GetBearingAsync();
-
-            bearing = (int)tmpBearing;
+            bearing = (int)await mapView.GetBearingAsync();
 
             StateHasChanged();
         }

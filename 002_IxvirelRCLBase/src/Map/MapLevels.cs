@@ -51,11 +51,11 @@ namespace Ixvirel.RCL.Base.Map
 
                     __builder.AddContent(4, "            ");
                     __builder.OpenElement(5, "div");
-                    __builder.AddAttribute(6, "class", (strLevelCSSClass));
-                    __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(7, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs e) => OnOpenLevel(level)));
+                    __builder.AddAttribute(6, "class", strLevelCSSClass);
+                    __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(7, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs e) => OnOpenLevel(level)));
                     __builder.AddMarkupContent(8, "\r\n                ");
                     __builder.OpenElement(9, "div");
-                    __builder.AddAttribute(10, "class", (strLevelDivCSSClass));
+                    __builder.AddAttribute(10, "class", strLevelDivCSSClass);
                     __builder.AddContent(11, level.name);
                     __builder.CloseElement();
                     __builder.AddMarkupContent(12, "\r\n            ");

@@ -23,10 +23,10 @@ namespace Ixvirel.RCL.Base.Map
         {
             __builder.OpenElement(0, "div");
             __builder.AddAttribute(1, "class", "map-my-location");
-            __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(2, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, new System.Func<Task>(this.OnMyLocationClick)));
+            __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(2, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnMyLocationClick));
             __builder.AddMarkupContent(3, "\r\n    ");
             __builder.OpenElement(4, "img");
-            __builder.AddAttribute(5, "src", (GetImageURL()));
+            __builder.AddAttribute(5, "src", GetImageURL());
             __builder.AddAttribute(6, "class", "mylocation-image");
             __builder.CloseElement();
             __builder.AddMarkupContent(7, "\r\n");

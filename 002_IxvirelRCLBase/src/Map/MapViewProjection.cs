@@ -65,9 +65,7 @@ namespace Ixvirel.RCL.Base.Map
             var p1 = ToPoint(centre);
             var p2 = ToPoint(second);
 
-            var dist = p1.DistanceTo(p2);
-
-            return dist;
+            return p1.DistanceTo(p2);
         }
 
         /// <summary>
@@ -88,9 +86,7 @@ namespace Ixvirel.RCL.Base.Map
             var wgs1 = ToCoord(p1.X, p1.Y, 0);
             var wgs2 = ToCoord(p2.X, p2.Y, 0);
 
-            var dist = wgs1.DistanceInMeters(wgs2);
-
-            return dist;
+            return wgs1.DistanceInMeters(wgs2);
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace Ixvirel.RCL.Base.Routes
         {
             // Starting at the limit means only steps closer than the limit can win. Steps on
             // another level report infinity and never win.
-            double closestDistance = (double)maxDistanceInMeters;
+            double closestDistance = maxDistanceInMeters;
             Step? closestStep = null;
             foreach (Step step in Data!.Steps!)
             {

@@ -50,7 +50,7 @@ namespace Ixvirel.RCL.Base.Map.Layers
         private async Task ApplyGeoJsonAsync()
         {
             int level = base.MapView.GetLevel();
-            GeoJsonResult geoJson = new GeoJson.GeoJsonResult();
+            GeoJsonResult geoJson = new GeoJsonResult();
             geoJson.type = "FeatureCollection";
             geoJson.features = new List<Feature>();
             foreach(var point in points)
@@ -85,8 +85,8 @@ namespace Ixvirel.RCL.Base.Map.Layers
             }
 
             List<MapGeoJsonData> data = new List<MapGeoJsonData>();
-            data.Add(new MapGeoJsonData("heatmap-map", Newtonsoft.Json.JsonConvert.SerializeObject(geoJson)));
-            data.Add(new MapGeoJsonData("heatmap-dots", Newtonsoft.Json.JsonConvert.SerializeObject(geoJson)));
+            data.Add(new MapGeoJsonData("heatmap-map", JsonConvert.SerializeObject(geoJson)));
+            data.Add(new MapGeoJsonData("heatmap-dots", JsonConvert.SerializeObject(geoJson)));
             // Thanks to the hash check in MapView, a level with the same points is not sent again.
             await base.MapView.SetGeoJsonDataAsync(data);
         }

@@ -62,7 +62,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
         {
             // GetMapOptions may overwrite Orientation, Pitch and Zoom on OpenParams when MapZoom
             // is set.
-            var mapOptions = MapUtils.GetMapOptions(OpenParams) ;
+            var mapOptions = MapUtils.GetMapOptions(OpenParams);
 
             __builder.OpenElement(0, "div");
             __builder.AddAttribute(1, "class", "desktop-map");
@@ -75,7 +75,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
                 {
                     __builder.OpenComponent<DesktopSearch>(4);
                     __builder.AddAttribute(5, "CancelClicked", EventCallback.Factory.Create(this, SearchCancelClicked));
-                    __builder.AddAttribute(6, "SelectedCategory", (object?)SelectedCategory);
+                    __builder.AddAttribute(6, "SelectedCategory", SelectedCategory);
                     __builder.AddAttribute(7, "OpenParams", OpenParams);
                     __builder.AddComponentReferenceCapture(8, (__value) =>
                     {
@@ -93,17 +93,17 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
                     if (SelectedCategory == null && string.IsNullOrEmpty(searchValue))
                     {
                         __builder.OpenComponent<DesktopCategoryList>(12);
-                        __builder.AddAttribute(13, "SearchValue", (object?)searchValue);
+                        __builder.AddAttribute(13, "SearchValue", searchValue);
                         __builder.AddAttribute(14, "CategoryClicked", EventCallback.Factory.Create<System.Guid>(this, CategoryListItemClicked));
                         __builder.CloseComponent();
                     }
                     else
                     {
                         __builder.OpenComponent<DesktopPoiList>(15);
-                        __builder.AddAttribute(16, "SearchValue", (object?)searchValue);
-                        __builder.AddAttribute(17, "SelectedCategory", (object?)SelectedCategory);
-                        __builder.AddAttribute(18, "SelectedSubCategory", (object?)SelectedSubCategory);
-                        __builder.AddAttribute(19, "Data", (object)Data);
+                        __builder.AddAttribute(16, "SearchValue", searchValue);
+                        __builder.AddAttribute(17, "SelectedCategory", SelectedCategory);
+                        __builder.AddAttribute(18, "SelectedSubCategory", SelectedSubCategory);
+                        __builder.AddAttribute(19, "Data", Data);
                         __builder.AddAttribute(20, "OnSelectedSubCategory", EventCallback.Factory.Create<GeoObjs.GeoObj>(this, DesktopPoiList_OnSelectedSubCategory));
                         __builder.CloseComponent();
                     }
@@ -112,7 +112,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
                 __builder.AddMarkupContent(21, "\n            ");
                 {
                     __builder.OpenComponent<DesktopPoiDetails>(22);
-                    __builder.AddAttribute(23, "Data", (object)Data);
+                    __builder.AddAttribute(23, "Data", Data);
                     __builder.CloseComponent();
                 }
                 __builder.CloseElement();
@@ -174,7 +174,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
                 MapView.Events.LevelChanged += MapView_LevelChanged;
                 // desktopSearch is captured only when the sidebar is shown, so it can still be
                 // null here.
-                if (desktopSearch != null!)
+                if (desktopSearch != null)
                 {
                     desktopSearch.InputChanged += UpdateSearchValue;
                 }
@@ -276,7 +276,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
         {
             if (Data.Route == null || Data.Route.State != LocRouteCalcResultState.Success)
             {
-                if (routeLayer != null!)
+                if (routeLayer != null)
                 {
                     await routeLayer.ApplyRouteAsync(null);
                 }
@@ -284,7 +284,7 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
             }
             LocRoute route = Data.Route.Route;
             // The layer is created lazily on the first successful route and reused after that.
-            if (routeLayer == null!)
+            if (routeLayer == null)
             {
                 routeLayer = new LocRouteLayer(MapView, HttpClient, route);
 
@@ -365,8 +365,8 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Dekstop
         /// </summary>
         private void SearchCancelClicked()
         {
-            SelectedCategory = null!;
-            SelectedSubCategory = null!;
+            SelectedCategory = null;
+            SelectedSubCategory = null;
             desktopSearch.SearchValue = null;
             searchValue = "";
             StateHasChanged();

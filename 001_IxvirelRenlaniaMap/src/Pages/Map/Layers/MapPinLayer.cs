@@ -67,8 +67,6 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Layers
         /// </summary>
         public override async System.Threading.Tasks.Task<bool> ReloadDataAsync()
         {
-            var mapOptions = this.MapView.MapOptions;
-
             GeoJsonResult doc = new GeoJsonResult();
             doc.type = "FeatureCollection";
             doc.features = new List<Feature>();

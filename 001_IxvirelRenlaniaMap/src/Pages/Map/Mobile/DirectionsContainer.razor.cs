@@ -64,9 +64,9 @@ namespace Ixvirel.Renlania.Map.Pages.Map.Mobile
         {
             GeoObj poi = Data.SelectedPOI;
             LocRoute route = null;
-            // Directions show only for a result in the default state with valid route data;
+            // Directions show only for a successful result with valid route data;
             // otherwise only the empty container is drawn.
-            if (Data.Route != null && Data.Route.State == default(LocRouteCalcResultState) && Data.Route.Route != null && Data.Route.Route.Data.Valid)
+            if (Data.Route != null && Data.Route.State == LocRouteCalcResultState.Success && Data.Route.Route != null && Data.Route.Route.Data.Valid)
             {
                 route = Data.Route.Route;
             }
